@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace SpezificUpdateApp
+{
+    public class App : Application
+    {
+    }
+
+}
