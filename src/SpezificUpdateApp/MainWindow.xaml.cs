@@ -255,7 +255,7 @@ namespace SpezificUpdateApp
 
         }
 
-        private void BT_Update_Click(object sender, RoutedEventArgs e)
+        private async void BT_Update_Click(object sender, RoutedEventArgs e)
         {
 
             string str;
@@ -433,9 +433,10 @@ namespace SpezificUpdateApp
                 //Dateipfad in dem Update heruntergeladen und gespeichert wird
                 string fileName = url_update_folder + MSI_name;
 
-                var dataPath_Download = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Manufacturer;
+                var dataPath_Download = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\" + Manufacturer;
                 if (!Directory.Exists(dataPath_Download)) { Directory.CreateDirectory(dataPath_Download); }
                 string filename_Download = dataPath_Download + "\\" + MSI_name;
+                IsEnabled = false;
                 try
                 {
                     ServicePointManager.Expect100Continue = true;
@@ -443,7 +444,7 @@ namespace SpezificUpdateApp
                     WebClient wbClt = new WebClient();
                     wbClt.Proxy.Credentials = CredentialCache.DefaultCredentials;
                     wbClt.Credentials = new NetworkCredential();
-                    wbClt.DownloadFile(new Uri(fileName), filename_Download);
+                    await wbClt.DownloadFileTaskAsync(new Uri(fileName), filename_Download);
                 }
                 catch (Exception ex)
                 {
@@ -456,6 +457,7 @@ namespace SpezificUpdateApp
                         aString = "Software Update";
                     }
                     TB_1.Text = str;
+                    IsEnabled = true;
                     MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
                     return;
@@ -486,13 +488,13 @@ namespace SpezificUpdateApp
                 exi_bool = true;
                 index_timeout = 0;
 
-                Process.Start(startInfo_Deinstall);
+                Process process_Deinstall = Process.Start(startInfo_Deinstall);
                 exi_bool = true;
                 index_timeout = 0;
-                while (exi_bool == true)
+                while (exi_bool == true || process_Deinstall.HasExited == false)
                 {
                     index_timeout = index_timeout + 200;
-                    System.Threading.Thread.Sleep(200);
+                    await System.Threading.Tasks.Task.Delay(200);
                     exi_bool = File.Exists(ExePath);
                     if (index_timeout > 60000)
                     {
@@ -509,6 +511,7 @@ namespace SpezificUpdateApp
                             MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
+                            IsEnabled = true;
                             return;
 
                         }
@@ -521,7 +524,7 @@ namespace SpezificUpdateApp
                 while (exi_bool == false)
                 {
                     index_timeout = index_timeout + 200;
-                    System.Threading.Thread.Sleep(200);
+                    await System.Threading.Tasks.Task.Delay(200);
                     exi_bool = File.Exists(filename_Download);
                     if (index_timeout > 10000)
                     {
@@ -538,6 +541,7 @@ namespace SpezificUpdateApp
                             MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
+                            IsEnabled = true;
                             return;
 
                         }
@@ -555,13 +559,13 @@ namespace SpezificUpdateApp
 
 
 
-                Process.Start(startInfo_Install);
+                Process process_Install = Process.Start(startInfo_Install);
                 exi_bool = false;
                 index_timeout = 0;
-                while (exi_bool == false)
+                while (exi_bool == false || process_Install.HasExited == false)
                 {
                     index_timeout = index_timeout + 200;
-                    System.Threading.Thread.Sleep(200);
+                    await System.Threading.Tasks.Task.Delay(200);
                     exi_bool = File.Exists(ExePath);
                     if (index_timeout > 60000)
                     {
@@ -611,6 +615,7 @@ namespace SpezificUpdateApp
                             MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
+                            IsEnabled = true;
                             return;
 
                         }
@@ -626,6 +631,7 @@ namespace SpezificUpdateApp
                 }
 
                 TB_1.Foreground = Brushes.Black;
+                IsEnabled = true;
                 BT_Update.Visibility = Visibility.Hidden;
                 BT_close.Content = "Close";
                 if (Sprache == "de-DE")
@@ -634,7 +640,7 @@ namespace SpezificUpdateApp
                 }
                 this.UpdateLayout();
 
-                var dataPath_Download_del = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\" + Manufacturer;
+                var dataPath_Download_del = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\" + Manufacturer;
 
 
                 if (Herstellerspezific_Nr == 0)
