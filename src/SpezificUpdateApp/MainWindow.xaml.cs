@@ -440,7 +440,7 @@ namespace SpezificUpdateApp
                 try
                 {
                     ServicePointManager.Expect100Continue = true;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls | SecurityProtocolType.Ssl3 | (SecurityProtocolType)12288;
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls | SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls13;
                     WebClient wbClt = new WebClient();
                     wbClt.Proxy.Credentials = CredentialCache.DefaultCredentials;
                     wbClt.Credentials = new NetworkCredential();
