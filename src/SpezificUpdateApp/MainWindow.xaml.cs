@@ -1,17 +1,13 @@
 using System;
-using System.Data;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
-using System.Security.Policy;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 using System.Net;
-using System.Threading;
+using System.Threading.Tasks;
 
 
 namespace SpezificUpdateApp
@@ -494,7 +490,7 @@ namespace SpezificUpdateApp
                 while (exi_bool == true || process_Deinstall.HasExited == false)
                 {
                     index_timeout = index_timeout + 200;
-                    await System.Threading.Tasks.Task.Delay(200);
+                    await Task.Delay(200);
                     exi_bool = File.Exists(ExePath);
                     if (index_timeout > 60000)
                     {
@@ -524,7 +520,7 @@ namespace SpezificUpdateApp
                 while (exi_bool == false)
                 {
                     index_timeout = index_timeout + 200;
-                    await System.Threading.Tasks.Task.Delay(200);
+                    await Task.Delay(200);
                     exi_bool = File.Exists(filename_Download);
                     if (index_timeout > 10000)
                     {
@@ -565,7 +561,7 @@ namespace SpezificUpdateApp
                 while (exi_bool == false || process_Install.HasExited == false)
                 {
                     index_timeout = index_timeout + 200;
-                    await System.Threading.Tasks.Task.Delay(200);
+                    await Task.Delay(200);
                     exi_bool = File.Exists(ExePath);
                     if (index_timeout > 60000)
                     {
