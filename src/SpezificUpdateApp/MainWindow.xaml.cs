@@ -255,7 +255,6 @@ namespace SpezificUpdateApp
         {
 
             string str;
-            Window window = this;
 
             RegistryKey registryKey_InstallFolder;
             if (Herstellerspezific_Nr == 0)
@@ -304,12 +303,10 @@ namespace SpezificUpdateApp
 
 
 
-            string ExePath = "";
-            ExePath = Installationspfad + ExeFilename + ".exe";
+            string ExePath = Installationspfad + ExeFilename + ".exe";
 
             startInfo_Deinstall.Arguments = Deinstall_Arguments;
-            bool b_exists_ExePath = File.Exists(ExePath);
-            if (b_exists_ExePath == false)
+            if (File.Exists(ExePath) == false)
             {
                 str = "This software is not installed in this PC.";
                 if (Sprache == "de-DE")
@@ -362,14 +359,13 @@ namespace SpezificUpdateApp
                             else
                             {
                                 str = "Your license file is not valid.";
-                                string aString;
-                                aString = "Check license";
+                                string aString = "Check license";
                                 if (Sprache == "de-DE")
                                 {
                                     str = "Ihre Lizenzdatei ist nicht gültig.";
                                     aString = "Licenz Prüfung";
                                 }
-                                MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 TB_1.Text = str;
                                 return;
                             }
@@ -391,14 +387,13 @@ namespace SpezificUpdateApp
                             else
                             {
                                 str = "Your license file is not valid.";
-                                string aString;
-                                aString = "Check license";
+                                string aString = "Check license";
                                 if (Sprache == "de-DE")
                                 {
                                     str = "Ihre Lizenzdatei ist nicht gültig.";
                                     aString = "Licenz Prüfung";
                                 }
-                                MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 TB_1.Text = str;
                                 return;
                             }
@@ -442,11 +437,10 @@ namespace SpezificUpdateApp
                     wbClt.Credentials = new NetworkCredential();
                     await wbClt.DownloadFileTaskAsync(new Uri(fileName), filename_Download);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     str = "Download of the new version was not seccessful. Please check the internet connection.";
-                    string aString;
-                    aString = "Software Update";
+                    string aString = "Software Update";
                     if (Sprache == "de-DE")
                     {
                         str = "Die neue Version konnte nicht heruntergeladen werden. Bitte prüfen Sie die Internetverbindung.";
@@ -454,7 +448,7 @@ namespace SpezificUpdateApp
                     }
                     TB_1.Text = str;
                     IsEnabled = true;
-                    MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
                     return;
                 }
@@ -481,8 +475,6 @@ namespace SpezificUpdateApp
 
                 int index_timeout;
                 bool exi_bool;
-                exi_bool = true;
-                index_timeout = 0;
 
                 Process process_Deinstall = Process.Start(startInfo_Deinstall);
                 exi_bool = true;
@@ -497,14 +489,13 @@ namespace SpezificUpdateApp
                         if (exi_bool == true)
                         {
                             str = "The automatic update is canceled.";
-                            string aString;
-                            aString = "Warning";
+                            string aString = "Warning";
                             if (Sprache == "de-DE")
                             {
                                 str = "Das automatische Update ist abgebrochen.";
                                 aString = "Warnung";
                             }
-                            MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
                             IsEnabled = true;
@@ -527,14 +518,13 @@ namespace SpezificUpdateApp
                         if (exi_bool == false)
                         {
                             str = "The automatic update is canceled. Download of the new version was not seccessful. Please check the internet connection.";
-                            string aString;
-                            aString = "Warning";
+                            string aString = "Warning";
                             if (Sprache == "de-DE")
                             {
                                 str = "Das automatische Update ist abgebrochen. Die neue Version konnte nicht heruntergeladen werden. Bitte prüfen Sie die Internetverbindung.";
                                 aString = "Warnung";
                             }
-                            MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
                             IsEnabled = true;
@@ -550,8 +540,7 @@ namespace SpezificUpdateApp
 
                 startInfo_Install.FileName = str_Msi;
 
-                var str_Arg = "/i \"" + filename_Download + "\" /qb";
-                startInfo_Install.Arguments = str_Arg;
+                startInfo_Install.Arguments = "/i \"" + filename_Download + "\" /qb";
 
 
 
@@ -568,10 +557,8 @@ namespace SpezificUpdateApp
                         if (exi_bool == false)
                         {
                             str = "The automatic update is canceled. Please double click the file '" + filename_Download + "' to continue the update. ";
-                            string aString;
-                            aString = "Warning";
-                            string add_text;
-                            add_text = "";
+                            string aString = "Warning";
+                            string add_text = "";
 
                             if (Sprache == "de-DE")
                             {
@@ -608,7 +595,7 @@ namespace SpezificUpdateApp
                             }
 
 
-                            MessageBox.Show(window, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
                             IsEnabled = true;
