@@ -223,16 +223,16 @@ namespace SpezificUpdateApp
 
         private void BT_Install_Click(object sender, RoutedEventArgs e)
         {
-            ProcessStartInfo startInfo_Deinstall = new ProcessStartInfo();
-            startInfo_Deinstall.CreateNoWindow = true;
-            startInfo_Deinstall.UseShellExecute = false;
+            ProcessStartInfo startInfo_Install = new ProcessStartInfo();
+            startInfo_Install.CreateNoWindow = true;
+            startInfo_Install.UseShellExecute = false;
             string str_Msi = "MSIExec";
-            startInfo_Deinstall.FileName = str_Msi;
+            startInfo_Install.FileName = str_Msi;
             if (Herstellerspezific_Nr == 7)
             {
-                startInfo_Deinstall.Arguments = "/i D:\\Projekt_Calvotia\\Calvotia_Setup_Archiv\\AFOS_Setup103_20201214\\CalvotiaAFOS.msi /qb";
+                startInfo_Install.Arguments = "/i D:\\Projekt_Calvotia\\Calvotia_Setup_Archiv\\AFOS_Setup103_20201214\\CalvotiaAFOS.msi /qb";
             }
-            Process.Start(startInfo_Deinstall);
+            Process.Start(startInfo_Install);
 
 
         }
@@ -359,13 +359,13 @@ namespace SpezificUpdateApp
                             else
                             {
                                 str = "Your license file is not valid.";
-                                string aString = "Check license";
+                                string caption = "Check license";
                                 if (Sprache == "de-DE")
                                 {
                                     str = "Ihre Lizenzdatei ist nicht gültig.";
-                                    aString = "Licenz Prüfung";
+                                    caption = "Licenz Prüfung";
                                 }
-                                MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                MessageBox.Show(this, str, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 TB_1.Text = str;
                                 return;
                             }
@@ -387,13 +387,13 @@ namespace SpezificUpdateApp
                             else
                             {
                                 str = "Your license file is not valid.";
-                                string aString = "Check license";
+                                string caption = "Check license";
                                 if (Sprache == "de-DE")
                                 {
                                     str = "Ihre Lizenzdatei ist nicht gültig.";
-                                    aString = "Licenz Prüfung";
+                                    caption = "Licenz Prüfung";
                                 }
-                                MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                MessageBox.Show(this, str, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 TB_1.Text = str;
                                 return;
                             }
@@ -440,15 +440,15 @@ namespace SpezificUpdateApp
                 catch (Exception)
                 {
                     str = "Download of the new version was not seccessful. Please check the internet connection.";
-                    string aString = "Software Update";
+                    string caption = "Software Update";
                     if (Sprache == "de-DE")
                     {
                         str = "Die neue Version konnte nicht heruntergeladen werden. Bitte prüfen Sie die Internetverbindung.";
-                        aString = "Software Update";
+                        caption = "Software Update";
                     }
                     TB_1.Text = str;
                     IsEnabled = true;
-                    MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(this, str, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
                     return;
                 }
@@ -489,13 +489,13 @@ namespace SpezificUpdateApp
                         if (exi_bool == true)
                         {
                             str = "The automatic update is canceled.";
-                            string aString = "Warning";
+                            string caption = "Warning";
                             if (Sprache == "de-DE")
                             {
                                 str = "Das automatische Update ist abgebrochen.";
-                                aString = "Warnung";
+                                caption = "Warnung";
                             }
-                            MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            MessageBox.Show(this, str, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
                             IsEnabled = true;
@@ -518,13 +518,13 @@ namespace SpezificUpdateApp
                         if (exi_bool == false)
                         {
                             str = "The automatic update is canceled. Download of the new version was not seccessful. Please check the internet connection.";
-                            string aString = "Warning";
+                            string caption = "Warning";
                             if (Sprache == "de-DE")
                             {
                                 str = "Das automatische Update ist abgebrochen. Die neue Version konnte nicht heruntergeladen werden. Bitte prüfen Sie die Internetverbindung.";
-                                aString = "Warnung";
+                                caption = "Warnung";
                             }
-                            MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            MessageBox.Show(this, str, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
                             IsEnabled = true;
@@ -557,13 +557,13 @@ namespace SpezificUpdateApp
                         if (exi_bool == false)
                         {
                             str = "The automatic update is canceled. Please double click the file '" + filename_Download + "' to continue the update. ";
-                            string aString = "Warning";
+                            string caption = "Warning";
                             string add_text = "";
 
                             if (Sprache == "de-DE")
                             {
                                 str = "Das automatische Update ist abgebrochen. Bitte doppelklicken die Datei '" + filename_Download + "', um das Update fortzusetzen. ";
-                                aString = "Warnung";
+                                caption = "Warnung";
                             }
 
                             if (Herstellerspezific_Nr == 0)
@@ -595,7 +595,7 @@ namespace SpezificUpdateApp
                             }
 
 
-                            MessageBox.Show(this, str, aString, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            MessageBox.Show(this, str, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             TB_1.Text = str;
                             TB_1.Foreground = Brushes.Red;
                             IsEnabled = true;
